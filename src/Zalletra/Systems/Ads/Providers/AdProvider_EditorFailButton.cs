@@ -1,0 +1,26 @@
+using Zalletra.Tools.UIElements;
+using Sirenix.OdinInspector;
+using UnityEngine;
+namespace Zalletra.Systems.Ads.Providers
+{
+	/// <summary>
+	/// Test-screen button that routes clicks to the editor provider's OnCompleteFail.
+	/// </summary>
+	public class AdProvider_EditorFailButton : ButtonElement
+	{
+		[BoxGroup("Ad System", true, false, 0), SerializeField, AssetsOnly]
+		private AdProvider_Editor _editorAdProvider;
+
+		private void OnEnable()
+		{
+			// A fresh delegate over the same method and target equals this one, so OnDisable can
+			// pass a new instance.
+			base.SubscribeToClick(new System.Action(this._editorAdProvider.OnCompleteFail));
+		}
+
+		private void OnDisable()
+		{
+			base.UnsubscribeToClick(new System.Action(this._editorAdProvider.OnCompleteFail));
+		}
+	}
+}
