@@ -33,10 +33,10 @@ public class AIPlayer : Player
     public override void Init()
     {
         // After the base setup, standardExpression keeps only pieces whose state is neither
-        // Default nor Treasure. These are the pieces the AI moves.
+        // the bomb nor the treasure. These are the pieces the AI moves.
         base.Init();
         //Setup standard expression
-        standardExpression = x => x.playerTileState != PlayerTile.PlayerTileStateEnum.Default &&
+        standardExpression = x => x.playerTileState != PlayerTile.PlayerTileStateEnum.Bomb &&
         x.playerTileState != PlayerTile.PlayerTileStateEnum.Treasure;
         //Get opposing player
         opposingPlayer = Singleton<GameManager>.Instance.switcher.players.Where(x => x != this).FirstOrDefault();

@@ -12,7 +12,7 @@ public class AIPlayerLevel1 : AIPlayer
     public override void CurrentPlayer()
     {
         currentIndex = 0;
-        if (Tiles.Where(x => x.playerTileState != PlayerTile.PlayerTileStateEnum.Default &&
+        if (Tiles.Where(x => x.playerTileState != PlayerTile.PlayerTileStateEnum.Bomb &&
         x.playerTileState != PlayerTile.PlayerTileStateEnum.Treasure).Count() == 0)
         {
             return;
@@ -20,7 +20,7 @@ public class AIPlayerLevel1 : AIPlayer
 
         SetTarget();
 
-        CheckForPath(Tiles.Where(x => x.playerTileState != PlayerTile.PlayerTileStateEnum.Default &&
+        CheckForPath(Tiles.Where(x => x.playerTileState != PlayerTile.PlayerTileStateEnum.Bomb &&
         x.playerTileState != PlayerTile.PlayerTileStateEnum.Treasure).ToArray()[currentIndex]);
     }
 }

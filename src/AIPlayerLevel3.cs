@@ -36,7 +36,7 @@ public class AIPlayerLevel3 : AIPlayer
 
         foreach (PlayerTile cpuTile in Tiles.Where(standardExpression))
         {
-            foreach (PlayerTile playerTile in opposingPlayer.Tiles.Where(x => x.playerTileState != PlayerTile.PlayerTileStateEnum.Default))
+            foreach (PlayerTile playerTile in opposingPlayer.Tiles.Where(x => x.playerTileState != PlayerTile.PlayerTileStateEnum.Bomb))
             {
                 // Distance is measured between the tiles holding the pieces. The 1.6 limit is
                 // below the graph's 1.7 link distance.

@@ -287,11 +287,11 @@ public class Switcher : MonoBehaviour
             if (activePlayer == null || activePlayer == players[1]) return;
             if (selectedCuSMic == null)
             {
-                // Only the active side's Peon pieces can be picked; the bomb (None), the treasure
+                // Only the active side's Peon pieces can be picked; the bomb, the treasure
                 // and obstacles cannot.
                 if (tile.Item == null ||
                     tile.Item.playerSide != activePlayer.side ||
-                    tile.Item.playerTileState == PlayerTile.PlayerTileStateEnum.None ||
+                    tile.Item.playerTileState == PlayerTile.PlayerTileStateEnum.Bomb ||
                     tile.Item.playerTileState == PlayerTile.PlayerTileStateEnum.Treasure ||
                     tile.Item.playerSide == PlayerTile.PlayerSideEnum.Obstacle)
                 {
@@ -400,8 +400,8 @@ public class Switcher : MonoBehaviour
     /// </summary>
     protected void InitiateBattle(Tile selectedTile, Tile otherTile, Action OnBattleComplete)
     {
-        if (selectedTile.Item.playerTileState == PlayerTile.PlayerTileStateEnum.None ||
-            otherTile.Item.playerTileState == PlayerTile.PlayerTileStateEnum.None)
+        if (selectedTile.Item.playerTileState == PlayerTile.PlayerTileStateEnum.Bomb ||
+            otherTile.Item.playerTileState == PlayerTile.PlayerTileStateEnum.Bomb)
         {
             ProcessBomb(selectedTile, otherTile, OnBattleComplete);
         }
@@ -604,7 +604,7 @@ public class Switcher : MonoBehaviour
     {
         Tile playerTile = tile1.Item.playerSide == currentPlayerSide ? tile1 : tile2;
         Tile cpuTile = tile1 == playerTile ? tile2 : tile1;
-        if (playerTile.Item.playerTileState == PlayerTile.PlayerTileStateEnum.None)
+        if (playerTile.Item.playerTileState == PlayerTile.PlayerTileStateEnum.Bomb)
         {
             // A Fastest record only updates if its stored value is larger. If the default is 0, it
             // never changes.
