@@ -145,16 +145,7 @@ namespace UnityEngine.Networking
         {
             Action action;
             while (events.TryDequeue(out action))
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
+                action();
         }
 
         private static void Reset()
