@@ -167,7 +167,7 @@ public static class Host
                 {
                     screen.Append(" <" + part.name + ">");
                 }
-                else if (part.GetComponent<Text>() is Text text && text.text != "" && part.name != "Label")
+                else if (part.GetComponent<Text>() is Text text && text.enabled && text.text != "" && part.name != "Label")
                 {
                     screen.Append(" " + part.name + ": \"" + text.text + "\"");
                 }
