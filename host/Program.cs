@@ -20,6 +20,11 @@ public static class Host
 
     public static int Main()
     {
+        // A fixed seed (RANDOM_SEED) repeats the obstacles and dice, for tests.
+        if (int.TryParse(Environment.GetEnvironmentVariable("RANDOM_SEED"), out int seed))
+        {
+            UnityEngine.Random.InitState(seed);
+        }
         Scene.Build();
         var input = new BlockingCollection<string>();
         new Thread(() =>
@@ -193,11 +198,10 @@ public static class Host
         GameBoard board = Singleton<GameManager>.Instance.gameBoard;
         if (board != null && board.tiles.Count > 0 && board.tiles[0] != null)
         {
-            Animation dice = Singleton<GameReferenceHolder>.Instance.diceAnimation;
-            if (dice.playing == "DiceOpen")
+            DicePanel dice = Singleton<GameReferenceHolder>.Instance.diceAnimation.GetComponent<DicePanel>();
+            if (dice.PlayerDice.sprite != null)
             {
-                DicePanel panel = dice.GetComponent<DicePanel>();
-                screen.AppendLine("Dice: " + panel.PlayerDice.sprite?.name + " vs " + panel.CPUDice.sprite?.name);
+                screen.AppendLine("Dice: " + dice.PlayerDice.sprite.name + " vs " + dice.CPUDice.sprite.name);
             }
             for (int y = board.height - 1; y >= 0; y--)
             {

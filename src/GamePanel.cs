@@ -1,6 +1,5 @@
 using Zalletra;
 using System;
-using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,19 +12,23 @@ public class GamePanel : Panel
     public int time;
     public Action timerFinished;
 
+    private bool running;
+    private float elapsed;
+
     /// <summary>
     /// Counts time down from its current value once a second and calls timerFinished at zero.
-    /// Starting again drops the countdown already running.
+    /// It runs while the screen is shown, as a network match starts it before the screen opens.
     /// </summary>
     public void StartTimer()
     {
-        StopTimer();
-        StartCoroutine(Countdown());
+        running = true;
+        elapsed = 0;
+        ShowTime();
     }
 
     public void StopTimer()
     {
-        StopAllCoroutines();
+        running = false;
     }
 
     /// <summary>
@@ -36,16 +39,24 @@ public class GamePanel : Panel
         ShowTime();
     }
 
-    private IEnumerator Countdown()
+    private void Update()
     {
-        ShowTime();
-        while (time > 0)
+        if (!running)
         {
-            yield return new WaitForSeconds(1f);
+            return;
+        }
+        elapsed += Time.deltaTime;
+        while (running && elapsed >= 1f)
+        {
+            elapsed -= 1f;
             time--;
             ShowTime();
+            if (time <= 0)
+            {
+                running = false;
+                timerFinished.Fire();
+            }
         }
-        timerFinished.Fire();
     }
 
     private void ShowTime()
