@@ -17,6 +17,8 @@ using Zalletra;
 public static class Host
 {
     private static readonly List<string> sounds = new List<string>();
+    private static AudioSource music;
+    private static AudioClip musicClip;
 
     public static int Main()
     {
@@ -153,7 +155,18 @@ public static class Host
 
     static Host()
     {
-        AudioSource.Played += (source, clip) => sounds.Add(string.Format(CultureInfo.InvariantCulture, "{0} at {1:0.##}", clip?.name, source.volume));
+        AudioSource.Played += (source, clip) =>
+        {
+            if (source.name == "MusicSource")
+            {
+                music = source;
+                musicClip = clip;
+            }
+            else
+            {
+                sounds.Add(string.Format(CultureInfo.InvariantCulture, "{0} at {1:0.##}", clip?.name, source.volume));
+            }
+        };
     }
 
     /// <summary>The open screens and popups with their texts and buttons, the turn image, the board, and the sounds played since the last show.</summary>
@@ -221,6 +234,10 @@ public static class Host
                 screen.Append(x.ToString().PadRight(13));
             }
             screen.AppendLine();
+        }
+        if (music != null)
+        {
+            screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "Music: {0} at {1:0.##}", musicClip.name, music.volume));
         }
         if (sounds.Count > 0)
         {
