@@ -102,7 +102,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.Error.WriteLine(message); }
-        public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
         public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
     }
@@ -158,9 +157,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
-        /// <summary>The clip played last.</summary>
-        public string playing;
-
         public AnimationState this[string clipName]
         {
             get { return states[clipName]; }
@@ -173,7 +169,6 @@ namespace UnityEngine
 
         public bool Play(string clipName)
         {
-            playing = clipName;
             return states.ContainsKey(clipName);
         }
     }
