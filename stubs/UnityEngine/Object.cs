@@ -49,11 +49,6 @@ namespace UnityEngine
             return (T)Engine.Clone(original);
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Engine.Clone(original);
-        }
-
         public static void Destroy(Object obj)
         {
             if (obj != null)
