@@ -139,7 +139,7 @@ public class SingleplayerSwitcher : Switcher
                 // change.
                 if (tile.Item.playerSide == SelectedTile.Item.playerSide || tile.Item.playerSide == PlayerTile.PlayerSideEnum.Obstacle)
                 {
-                    selectedCuSMic.Selected = false;
+                    if (selectedCuSMic != null) selectedCuSMic.Selected = false;
                     selectedCuSMic = null;
                     return;
                 }

@@ -65,13 +65,13 @@ public class AIPlayer : Player
     }
 
     /// <summary>
-    /// currentIndex rises by one before it is used. With currentIndex 0, the first piece tried is
-    /// at index 1 of the filtered array.
+    /// currentIndex rises by one before it is used, and wraps to 0 after the last movable piece.
+    /// With currentIndex 0, the first piece tried is at index 1 of the filtered array.
     /// </summary>
     protected virtual void NoPathFound()
     {
         //Try for the next one
-        currentIndex++;
+        currentIndex = (currentIndex + 1) % Tiles.Where(standardExpression).Count();
         // CheckForPath reads target, so the target is set first.
         SetTarget();
         //Search for a path for the current Item

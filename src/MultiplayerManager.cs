@@ -86,7 +86,7 @@ public class MultiplayerManager : Singleton<MultiplayerManager>
         networkMatch.ListMatches(0, 20, matchName, false, 0,
             1, (success, extended, responseData) =>
         {
-            matches = responseData.ToList();
+            matches = success ? responseData.ToList() : new List<MatchInfoSnapshot>();
 
             if (matches.Count == 1)
             {
@@ -411,6 +411,7 @@ public class MultiplayerManager : Singleton<MultiplayerManager>
 
                 rematchRequestUsed = false;
                 rematchRequestCount = 0;
+                return;
             }
             else
             {

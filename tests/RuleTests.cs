@@ -37,6 +37,8 @@ public class RuleTests
         Assert.Equal(Side.Player, Game.Tile(3, 0).Item.playerSide);
         Assert.Equal(Side.Player, Game.Tile(2, 1).Item.playerSide);
         Assert.Equal(Side.Obstacle, Game.Tile(2, 2).Item.playerSide);
+        // The CPU hands its step straight to ValidateSwitch, with no piece selected.
+        Game.Switcher.ValidateSwitch(Game.Tile(3, 1), Game.Tile(3, 0));
         Assert.Equal(turn, Game.Field<int>(Game.Switcher, "currentTurn"));
         Assert.True(Game.HumanTurn);
 
@@ -44,6 +46,31 @@ public class RuleTests
         Assert.Same(piece, Game.Tile(3, 2).Item);
         Assert.Null(Game.Tile(3, 1).Item);
         Assert.False(Game.HumanTurn);
+    }
+
+    [Fact]
+    public void Level1CpuKeepsTryingWhenItsOnlyPieceFindsNoPath()
+    {
+        Game.Open();
+        Game.StartMatch();
+        Game.CpuPieces(0, 6);
+        var keep = new[] { "Tile 0-0", "Tile 1-0", "Tile 0-1", "Tile 4-1", "Tile 0-4", "Tile 3-4", "Tile 6-4" };
+        foreach (Tile tile in GameManager.Instance.gameBoard.tiles.Where(t => !keep.Contains(t.name)))
+        {
+            Game.Clear(tile);
+        }
+        // Three of the four human pieces are walled into the corner, so most targets drawn have no path.
+        foreach (Tile wall in new[] { Game.Tile(2, 0), Game.Tile(1, 1), Game.Tile(0, 2) })
+        {
+            wall.SetObstacle();
+        }
+        GameManager.Instance.gameBoard.SetWalkableTiles();
+        Game.Switcher.SetTileCount();
+
+        Game.Move(Game.Tile(4, 1), Game.Tile(4, 2), 2);
+        Game.Step(60);
+        Assert.Null(Game.Tile(3, 4).Item);
+        Assert.True(Game.HumanTurn);
     }
 
     [Fact]

@@ -37,6 +37,22 @@ public class SystemTests
     }
 
     [Fact]
+    public void AdMobAsksForVideoAgainAfterFailedLoad()
+    {
+        Game.Open();
+        var adMob = (AdProvider_AdMob)GameManager.Instance.adsSystem.activeProvider;
+        var videoId = Game.Field<AdProvider_AdMob.AdIdentifier>(adMob, "_videoId");
+        Engine.Set(adMob, "_videoId", new AdProvider_AdMob.AdIdentifier());
+        adMob.CacheVideo();
+        Game.Step();
+        Assert.False(adMob.IsVideoAvailable());
+
+        Engine.Set(adMob, "_videoId", videoId);
+        adMob.CacheVideo();
+        Assert.True(adMob.IsVideoAvailable());
+    }
+
+    [Fact]
     public void EditorProviderShowsCanvasesWhoseButtonsReport()
     {
         Game.Open();

@@ -102,7 +102,7 @@ namespace Pathfinding
 	{
 		AutomaticLowLoad = -1,
 		AutomaticHighLoad = -2,
-		None,
+		None = 0,
 		One,
 		Two,
 		Three,

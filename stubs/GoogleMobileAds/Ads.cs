@@ -38,7 +38,8 @@ namespace GoogleMobileAds.Api
     }
 
     /// <summary>
-    /// The shared video ad; a shown video is watched to the end: it rewards, then closes.
+    /// The shared video ad; a shown video is watched to the end: it rewards, then closes. A request
+    /// with no ad unit id gets no ad: its failure is raised on the next frame.
     /// </summary>
     public class RewardBasedVideoAd
     {
@@ -47,6 +48,7 @@ namespace GoogleMobileAds.Api
 
         public event EventHandler<Reward> OnAdRewarded;
         public event EventHandler<EventArgs> OnAdClosed;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
         static RewardBasedVideoAd()
         {
@@ -55,7 +57,13 @@ namespace GoogleMobileAds.Api
 
         public static RewardBasedVideoAd Instance => _instance ?? (_instance = new RewardBasedVideoAd());
 
-        public void LoadAd(AdRequest request, string adUnitId) => _loaded = true;
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            if (string.IsNullOrEmpty(adUnitId))
+                AdEvents.Later(() => OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs()));
+            else
+                _loaded = true;
+        }
 
         public bool IsLoaded() => _loaded;
 

@@ -86,6 +86,7 @@ namespace Zalletra.Systems.Ads.Providers
 			// remove them again.
 			RewardBasedVideoAd.Instance.OnAdClosed += new EventHandler<EventArgs>(this.RewardVideoClosed);
 			RewardBasedVideoAd.Instance.OnAdRewarded += new EventHandler<Reward>(this.RewardVideoRewarded);
+			RewardBasedVideoAd.Instance.OnAdFailedToLoad += new EventHandler<AdFailedToLoadEventArgs>(this.RewardVideoFailedToLoad);
 			if (this._autoCacheVideos)
 			{
 				this.CacheVideo();
@@ -105,6 +106,7 @@ namespace Zalletra.Systems.Ads.Providers
 			// so this removes it.
 			RewardBasedVideoAd.Instance.OnAdClosed -= new EventHandler<EventArgs>(this.RewardVideoClosed);
 			RewardBasedVideoAd.Instance.OnAdRewarded -= new EventHandler<Reward>(this.RewardVideoRewarded);
+			RewardBasedVideoAd.Instance.OnAdFailedToLoad -= new EventHandler<AdFailedToLoadEventArgs>(this.RewardVideoFailedToLoad);
 		}
 
 		private void RewardVideoClosed(object sender, EventArgs args)
@@ -132,6 +134,12 @@ namespace Zalletra.Systems.Ads.Providers
 			{
 				this.CacheInterstitial(this._lastPlayedInterstitial);
 			}
+		}
+
+		// A failed load leaves nothing pending, so the next CacheVideo may request again.
+		private void RewardVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
+		{
+			this._videoCached = false;
 		}
 
 		public override bool IsVideoAvailable()
