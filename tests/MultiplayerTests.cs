@@ -88,16 +88,30 @@ public class MultiplayerTests : IDisposable
         Assert.Contains("You lose!", a.WaitFor("[WinLosePanel]"));
         Assert.Contains("You win!", b.WaitFor("[WinLosePanel]"));
 
-        // A rematch asked by the host and accepted by the client starts a new match on both.
-        a.Send("click Restart");
-        b.WaitFor("<Accept>");
-        b.Send("click Accept");
-        foreach (Peer peer in new[] { a, b })
+        // A rematch asked by the client and then by the host starts a new match on both.
+        Rematch(b, a, "Restart");
+
+        // The host walks straight onto the client's bomb, hidden in its front row.
+        hostScreen = a.Show();
+        c = Enumerable.Range(1, 5).First(x => Cell(hostScreen, x, 2) == "." && Cell(hostScreen, x, 3) == ".");
+        a.Send("click Tile 0-0", "click Tile 6-0");
+        b.Send("click Tile 0-0", "click Tile " + (6 - c) + "-1");
+        for (int y = 1; y < 4; y++)
         {
-            string screen = peer.WaitFor("Timer: \"00:30\"");
-            Assert.DoesNotContain("[WinLosePanel]", screen);
-            Assert.Equal(14, Enumerable.Range(0, 7).Sum(x => (Cell(screen, x, 0) == "PlayerBack" ? 1 : 0) + (Cell(screen, x, 1) == "PlayerBack" ? 1 : 0)));
+            a.WaitFor("TurnImage: TurnActive");
+            a.Send("click Tile " + c + "-" + y, "click Tile " + c + "-" + (y + 1));
+            if (y < 3)
+            {
+                clientScreen = b.WaitFor("TurnImage: TurnActive");
+                x2 = Enumerable.Range(0, 7).First(x => Cell(clientScreen, x, 2) == "." && Cell(clientScreen, x, 1) == "PlayerBack");
+                b.Send("click Tile " + x2 + "-1", "click Tile " + x2 + "-2");
+            }
         }
+        Assert.Contains("You lose!", a.WaitFor("[WinLosePanel]"));
+        Assert.Contains("You win!", b.WaitFor("[WinLosePanel]"));
+
+        // The host can ask again: a rematch asked by the host and accepted by the client starts a new match on both.
+        Rematch(a, b, "Accept");
 
         // When the client quits, the host is told and goes back to the main menu.
         b.Dispose();
@@ -115,6 +129,19 @@ public class MultiplayerTests : IDisposable
         b.Send("click Quick Match");
         a.WaitFor("[GamePanel]");
         b.WaitFor("[GamePanel]");
+    }
+
+    private void Rematch(Peer asker, Peer other, string answer)
+    {
+        asker.Send("click Restart");
+        other.WaitFor("<Accept>");
+        other.Send("click " + answer);
+        foreach (Peer peer in new[] { a, b })
+        {
+            string screen = peer.WaitFor("Timer: \"00:30\"");
+            Assert.DoesNotContain("[WinLosePanel]", screen);
+            Assert.Equal(14, Enumerable.Range(0, 7).Sum(x => (Cell(screen, x, 0) == "PlayerBack" ? 1 : 0) + (Cell(screen, x, 1) == "PlayerBack" ? 1 : 0)));
+        }
     }
 
     private static bool IsObstacle(string cell)
