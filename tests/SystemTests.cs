@@ -40,16 +40,16 @@ public class SystemTests
     public void AdMobAsksForVideoAgainAfterFailedLoad()
     {
         Game.Open();
-        var adMob = (AdProvider_AdMob)GameManager.Instance.adsSystem.activeProvider;
-        var videoId = Game.Field<AdProvider_AdMob.AdIdentifier>(adMob, "_videoId");
-        Engine.Set(adMob, "_videoId", new AdProvider_AdMob.AdIdentifier());
-        adMob.CacheVideo();
+        AdsSystem ads = GameManager.Instance.adsSystem;
+        var videoId = Game.Field<AdProvider_AdMob.AdIdentifier>(ads.activeProvider, "_videoId");
+        Engine.Set(ads.activeProvider, "_videoId", new AdProvider_AdMob.AdIdentifier());
+        ads.CacheVideo();
         Game.Step();
-        Assert.False(adMob.IsVideoAvailable());
+        Assert.False(ads.IsVideoAvailable());
 
-        Engine.Set(adMob, "_videoId", videoId);
-        adMob.CacheVideo();
-        Assert.True(adMob.IsVideoAvailable());
+        Engine.Set(ads.activeProvider, "_videoId", videoId);
+        ads.CacheVideo();
+        Assert.True(ads.IsVideoAvailable());
     }
 
     [Fact]
