@@ -311,11 +311,11 @@ public class MultiplayerSwitcher : Switcher
                             // The turn advances only after the move animation completes.
                             currentTurn++;
                             SetActivePlayer();
-                            if (selectedCuSMic != null)
+                            if (selectedTile != null)
                             {
-                                selectedCuSMic.Selected = false;
+                                selectedTile.Selected = false;
                             }
-                            selectedCuSMic = null;
+                            selectedTile = null;
                         })
                     );
                 }
@@ -339,11 +339,11 @@ public class MultiplayerSwitcher : Switcher
                             {
                             currentTurn++;
                             SetActivePlayer();
-                            if (selectedCuSMic != null)
+                            if (selectedTile != null)
                             {
-                                selectedCuSMic.Selected = false;
+                                selectedTile.Selected = false;
                             }
-                            selectedCuSMic = null;
+                            selectedTile = null;
                         });
                     }
                 }
@@ -357,11 +357,11 @@ public class MultiplayerSwitcher : Switcher
             return;
         }
 
-		if (selectedCuSMic != null)
+		if (selectedTile != null)
         {
-            selectedCuSMic.Selected = false;
+            selectedTile.Selected = false;
         }
-		selectedCuSMic = null;
+		selectedTile = null;
     }
     #endregion
 

@@ -129,8 +129,8 @@ public class SingleplayerSwitcher : Switcher
 
                     currentTurn++;
                     SetActivePlayer();
-                    if (selectedCuSMic != null) selectedCuSMic.Selected = false;
-                    selectedCuSMic = null;
+                    if (selectedTile != null) selectedTile.Selected = false;
+                    selectedTile = null;
                 }));
             }
             else //We have an object to already in this tile. Do battle
@@ -139,8 +139,8 @@ public class SingleplayerSwitcher : Switcher
                 // change.
                 if (tile.Item.playerSide == SelectedTile.Item.playerSide || tile.Item.playerSide == PlayerTile.PlayerSideEnum.Obstacle)
                 {
-                    if (selectedCuSMic != null) selectedCuSMic.Selected = false;
-                    selectedCuSMic = null;
+                    if (selectedTile != null) selectedTile.Selected = false;
+                    selectedTile = null;
                     return;
                 }
                 isBattle = true;
@@ -148,20 +148,20 @@ public class SingleplayerSwitcher : Switcher
                 {
                     currentTurn++;
                     SetActivePlayer();
-                    if (selectedCuSMic != null) selectedCuSMic.Selected = false;
-                    selectedCuSMic = null;
+                    if (selectedTile != null) selectedTile.Selected = false;
+                    selectedTile = null;
                 });
             }
         }
         // Here the turn advances in the callback, so the selection is left alone.
         if (canSwitch || isBattle) return;
-        if (selectedCuSMic != null) selectedCuSMic.Selected = false;
-        selectedCuSMic = null;
+        if (selectedTile != null) selectedTile.Selected = false;
+        selectedTile = null;
     }
 	public override void CleanUp()
 	{
 		base.CleanUp();
-		selectedCuSMic = null;
+		selectedTile = null;
 		Destroy(Singleton<GameReferenceHolder>.Instance.player2Object.GetComponent<AIPlayer>());
 	}
 }

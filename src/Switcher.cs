@@ -19,7 +19,7 @@ public class Switcher : MonoBehaviour
     public Animation diceAnim;
     public GameState gameState = GameState.TreasurePlacing;
     protected Player activePlayer;
-    protected Tile selectedCuSMic;
+    protected Tile selectedTile;
     protected int currentTurn;
     protected int moves;
     protected float time;
@@ -285,7 +285,7 @@ public class Switcher : MonoBehaviour
         {
             // Input is ignored on players[1]'s turn; that side moves on its own.
             if (activePlayer == null || activePlayer == players[1]) return;
-            if (selectedCuSMic == null)
+            if (selectedTile == null)
             {
                 // Only the active side's Peon pieces can be picked; the bomb, the treasure
                 // and obstacles cannot.
@@ -298,28 +298,28 @@ public class Switcher : MonoBehaviour
                     return;
                 }
 
-                selectedCuSMic = tile;
-                selectedCuSMic.Selected = true;
+                selectedTile = tile;
+                selectedTile.Selected = true;
             }
             else if (tile.Item != null && tile.Item.playerSide ==
                      PlayerTile.PlayerSideEnum.Obstacle)
             {
-                selectedCuSMic.Selected = false;
-                selectedCuSMic = null;
+                selectedTile.Selected = false;
+                selectedTile = null;
                 return;
             }
             else
             {
                 // Clicking the selected piece again deselects it; any other tile is handed to
                 // ValidateSwitch.
-                if (selectedCuSMic != tile)
+                if (selectedTile != tile)
                 {
-                    ValidateSwitch(selectedCuSMic, tile);
+                    ValidateSwitch(selectedTile, tile);
                 }
                 else
                 {
-                    selectedCuSMic.Selected = false;
-                    selectedCuSMic = null;
+                    selectedTile.Selected = false;
+                    selectedTile = null;
                 }
             }
         }
