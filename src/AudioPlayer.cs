@@ -17,7 +17,7 @@ public class AudioPlayer : Singleton<AudioPlayer>
         musicSource = new GameObject("MusicSource").AddComponent<AudioSource>();
         musicSource.transform.parent = this.transform;
         // The music loop starts here, before the volume is applied at the end of Start.
-        StartCoroutine(PlayMuiscClipAtIndex(musicSource.GetComponent<AudioSource>()));
+        StartCoroutine(PlayMusicClipAtIndex(musicSource.GetComponent<AudioSource>()));
 
         // 2-) SoundClips Control
         foreach (AudioClip sound in SoundClips)
@@ -60,7 +60,7 @@ public class AudioPlayer : Singleton<AudioPlayer>
         musicSource.volume = (float)Locals.Music;
     }
 
-    IEnumerator PlayMuiscClipAtIndex(AudioSource musicSource)
+    IEnumerator PlayMusicClipAtIndex(AudioSource musicSource)
     {
         // Wraps back to the first clip after the last one. MusicClips must not be empty, or
         // indexing it throws.
@@ -72,6 +72,6 @@ public class AudioPlayer : Singleton<AudioPlayer>
         yield return new WaitForSeconds(MusicClips[index].length);
         index++;
         // Restarts itself once the clip's length has elapsed, so the playlist repeats forever.
-        StartCoroutine(PlayMuiscClipAtIndex(musicSource));
+        StartCoroutine(PlayMusicClipAtIndex(musicSource));
     }
 }

@@ -140,8 +140,8 @@ public class MultiplayerManager : Singleton<MultiplayerManager>
 
     void OnStartGameMessageReceived(NetworkMessage netMsg)
     {
-        var match = (MultiplayerPanel) Singleton<Interface>.Instance.Panels.Find(x => x.GetType() == System.Type.GetType("MultiplayerPanel"));
-        match.CloseMultiplayerInterface();
+        var multiplayerPanel = (MultiplayerPanel) Singleton<Interface>.Instance.Panels.Find(x => x.GetType() == System.Type.GetType("MultiplayerPanel"));
+        multiplayerPanel.CloseMultiplayerInterface();
     }
 
     private void OnMatchList(bool success, string extendedInfo, List<MatchInfoSnapshot> responseData)

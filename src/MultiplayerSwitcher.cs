@@ -126,8 +126,7 @@ public class MultiplayerSwitcher : Switcher
 		base.ForceRandomPieces();
 		temporaryTiles = new List<Tile>();
 		
-		Tile tile = null;
-		tile = Singleton<GameManager>.Instance.gameBoard.tiles.Where(x => x.Item != null && x.Item.playerSide == currentPlayerSide && x.Item.playerTileState == PlayerTile.PlayerTileStateEnum.Treasure).FirstOrDefault();
+		Tile tile = Singleton<GameManager>.Instance.gameBoard.tiles.Where(x => x.Item != null && x.Item.playerSide == currentPlayerSide && x.Item.playerTileState == PlayerTile.PlayerTileStateEnum.Treasure).FirstOrDefault();
 		if(tile == null)
 		{
 			// Random() here assumes the side owns at least one piece.

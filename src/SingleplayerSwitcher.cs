@@ -18,8 +18,7 @@ public class SingleplayerSwitcher : Switcher
 		players.Add(Singleton<GameReferenceHolder>.Instance.player1Object.GetComponent<Player>());
 
 		// A placeholder AIPlayer fills slot 1 until StartGame swaps it for the levelled one.
-		AIPlayer AIPlayer = Singleton<GameReferenceHolder>.Instance.player2Object.AddComponent<AIPlayer>();
-		players.Add(AIPlayer);
+		players.Add(Singleton<GameReferenceHolder>.Instance.player2Object.AddComponent<AIPlayer>());
 	}
 
 

@@ -467,7 +467,7 @@ public class Switcher : MonoBehaviour
             {
                 cpuTile.Item.transform.SetParent(playerTile.transform);
                 StartCoroutine(RepositionItem(cpuTile.Item,
-                    () => { StartCoroutine(WaitForAnim2(cpuTile, players[1], OnBattleComplete, "Win")); }));
+                    () => { StartCoroutine(WaitForAnimAndDestroy(cpuTile, players[1], OnBattleComplete, "Win")); }));
             }
         }
         else
@@ -490,7 +490,7 @@ public class Switcher : MonoBehaviour
             {
                 playerTile.Item.transform.SetParent(cpuTile.transform);
                 StartCoroutine(RepositionItem(playerTile.Item,
-                    () => { StartCoroutine(WaitForAnim2(playerTile, players[0], OnBattleComplete, "Lose")); }));
+                    () => { StartCoroutine(WaitForAnimAndDestroy(playerTile, players[0], OnBattleComplete, "Lose")); }));
             }
         }
     }
@@ -523,7 +523,7 @@ public class Switcher : MonoBehaviour
         isInit = false;
     }
 
-    private IEnumerator WaitForAnim2(Tile tile, Player p, Action OnBattleComplete, string sound)
+    private IEnumerator WaitForAnimAndDestroy(Tile tile, Player p, Action OnBattleComplete, string sound)
     {
         dicePanel.Skin();
         diceAnim.Play("DiceOpen");
