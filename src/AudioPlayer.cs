@@ -17,7 +17,7 @@ public class AudioPlayer : Singleton<AudioPlayer>
         musicSource = new GameObject("MusicSource").AddComponent<AudioSource>();
         musicSource.transform.parent = this.transform;
         // The music loop starts here, before the volume is applied at the end of Start.
-        StartCoroutine(PlayMusicClipAtIndex(musicSource.GetComponent<AudioSource>()));
+        StartCoroutine(PlayMusicClipAtIndex(musicSource));
 
         // 2-) SoundClips Control
         foreach (AudioClip sound in SoundClips)
@@ -42,7 +42,7 @@ public class AudioPlayer : Singleton<AudioPlayer>
         if (SoundsDict.ContainsKey(name))
         {
             SoundsDict[name].loop = loop;
-            SoundsDict[name].volume = (float)Locals.Sound;
+            SoundsDict[name].volume = Locals.Sound;
             SoundsDict[name].Play();
         }
     }
@@ -51,13 +51,13 @@ public class AudioPlayer : Singleton<AudioPlayer>
     {
         foreach (AudioSource item in SoundsDict.Values)
         {
-            item.volume = (float)Locals.Sound;
+            item.volume = Locals.Sound;
         }
     }
 
     public void UpdateMusicVolume()
     {
-        musicSource.volume = (float)Locals.Music;
+        musicSource.volume = Locals.Music;
     }
 
     IEnumerator PlayMusicClipAtIndex(AudioSource musicSource)

@@ -136,7 +136,7 @@ public class GameBoard : MonoBehaviour
     /// </summary>
     public void GenerateObstacles(List<short> tileIds)
     {
-        List<Tile> potentialTiles = new List<Tile>(tiles).FindAll(x => tileIds.Contains(x.tileId) == true);
+        List<Tile> potentialTiles = new List<Tile>(tiles).FindAll(x => tileIds.Contains(x.tileId));
         foreach (var item in potentialTiles)
         {
             item.SetObstacle();

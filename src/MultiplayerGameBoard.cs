@@ -28,7 +28,7 @@ public class MultiplayerGameBoard : GameBoard
             {
                 for (int x = 0; x < length; x++)
                 {
-                    var tileOBJ = Instantiate(tilePrefab) as Tile;
+                    var tileOBJ = Instantiate(tilePrefab);
                     tileOBJ.transform.SetParent(tilesParent);
                     tileOBJ.position = new IVector2(x, y);
                     tileOBJ.transform.localEulerAngles = new Vector3(0, 0, 0);

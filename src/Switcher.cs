@@ -590,7 +590,7 @@ public class Switcher : MonoBehaviour
             yield return null;
         }
 
-        item.transform.localScale = new Vector3(1, 1, 1);
+        item.transform.localScale = Vector3.one;
         onComplete.Fire();
         moves++;
     }

@@ -30,22 +30,22 @@ namespace Zalletra.Systems.Ads.Providers
 
 		[SerializeField]
 		[BoxGroup("AdMob Data", true, false, 0)]
-		private AdProvider_AdMob.AdIdentifier _appId;
+		private AdIdentifier _appId;
 
 		[SerializeField]
 		[BoxGroup("AdMob Data", true, false, 0)]
-		private AdProvider_AdMob.AdIdentifier _videoId;
+		private AdIdentifier _videoId;
 
 		[SerializeField]
 		[BoxGroup("AdMob Data", true, false, 0)]
-		private AdProvider_AdMob.AdIdentifier _bannerId;
+		private AdIdentifier _bannerId;
 
 		/// <summary>
 		/// Each entry's name is the placement key used by the interstitial methods. A placement
 		/// with no matching name makes First throw in CacheInterstitial.
 		/// </summary>
 		[BoxGroup("AdMob Data", true, false, 0)]
-		public List<AdProvider_AdMob.AdIdentifier> _interstitialIds = new List<AdProvider_AdMob.AdIdentifier>();
+		public List<AdIdentifier> _interstitialIds = new List<AdIdentifier>();
 
 		[SerializeField]
 		[BoxGroup("Options", true, false, 0)]
@@ -84,16 +84,16 @@ namespace Zalletra.Systems.Ads.Providers
 			MobileAds.Initialize(this._appId.identifier);
 			// These handlers sit on the shared RewardBasedVideoAd singleton, so OnDestroy has to
 			// remove them again.
-			RewardBasedVideoAd.Instance.OnAdClosed += new EventHandler<EventArgs>(this.RewardVideoClosed);
-			RewardBasedVideoAd.Instance.OnAdRewarded += new EventHandler<Reward>(this.RewardVideoRewarded);
-			RewardBasedVideoAd.Instance.OnAdFailedToLoad += new EventHandler<AdFailedToLoadEventArgs>(this.RewardVideoFailedToLoad);
+			RewardBasedVideoAd.Instance.OnAdClosed += this.RewardVideoClosed;
+			RewardBasedVideoAd.Instance.OnAdRewarded += this.RewardVideoRewarded;
+			RewardBasedVideoAd.Instance.OnAdFailedToLoad += this.RewardVideoFailedToLoad;
 			if (this._autoCacheVideos)
 			{
 				this.CacheVideo();
 			}
 			if (this._autoCacheIntestitials)
 			{
-				foreach (AdProvider_AdMob.AdIdentifier current in this._interstitialIds)
+				foreach (AdIdentifier current in this._interstitialIds)
 				{
 					this.CacheInterstitial(current.name);
 				}
@@ -104,9 +104,9 @@ namespace Zalletra.Systems.Ads.Providers
 		{
 			// A new delegate over the same method and target equals the one added in Initialize,
 			// so this removes it.
-			RewardBasedVideoAd.Instance.OnAdClosed -= new EventHandler<EventArgs>(this.RewardVideoClosed);
-			RewardBasedVideoAd.Instance.OnAdRewarded -= new EventHandler<Reward>(this.RewardVideoRewarded);
-			RewardBasedVideoAd.Instance.OnAdFailedToLoad -= new EventHandler<AdFailedToLoadEventArgs>(this.RewardVideoFailedToLoad);
+			RewardBasedVideoAd.Instance.OnAdClosed -= this.RewardVideoClosed;
+			RewardBasedVideoAd.Instance.OnAdRewarded -= this.RewardVideoRewarded;
+			RewardBasedVideoAd.Instance.OnAdFailedToLoad -= this.RewardVideoFailedToLoad;
 		}
 
 		private void RewardVideoClosed(object sender, EventArgs args)
@@ -157,12 +157,10 @@ namespace Zalletra.Systems.Ads.Providers
 			}
 			base.CacheVideo();
 			AdRequest.Builder builder = new AdRequest.Builder();
-			string[] testDevices = this._testDevices;
 			// Configured test devices go only on the video request. Interstitial and banner
 			// requests add none.
-			for (int i = 0; i < testDevices.Length; i++)
+			foreach (string testDevice in this._testDevices)
 			{
-				string testDevice = testDevices[i];
 				builder.AddTestDevice(testDevice);
 			}
 			RewardBasedVideoAd.Instance.LoadAd(builder.Build(), this._videoId.identifier);
@@ -214,16 +212,15 @@ namespace Zalletra.Systems.Ads.Providers
 			// it is destroyed, so its close event cannot fire alongside the new one.
 			if (this._interstitialAds.ContainsKey(placement))
 			{
-				this._interstitialAds[placement].OnAdClosed -= new EventHandler<EventArgs>(this.InterstitialClosed);
+				this._interstitialAds[placement].OnAdClosed -= this.InterstitialClosed;
 				this._interstitialAds[placement].Destroy();
 				this._interstitialAds[placement] = null;
 				this._interstitialAds.Remove(placement);
 			}
 			AdRequest request = new AdRequest.Builder().Build();
-			InterstitialAd value = new InterstitialAd(this._interstitialIds.First((AdProvider_AdMob.AdIdentifier x) => x.name == placement).identifier);
-			this._interstitialAds.Add(placement, value);
+			this._interstitialAds.Add(placement, new InterstitialAd(this._interstitialIds.First(x => x.name == placement).identifier));
 			this._interstitialAds[placement].LoadAd(request);
-			this._interstitialAds[placement].OnAdClosed += new EventHandler<EventArgs>(this.InterstitialClosed);
+			this._interstitialAds[placement].OnAdClosed += this.InterstitialClosed;
 			// Removed in PlayInterstitial. Until then, repeat calls for this placement return
 			// early.
 			this._interstitialCached.Add(placement, true);
@@ -253,8 +250,8 @@ namespace Zalletra.Systems.Ads.Providers
 			this.bannerView = new BannerView(this._bannerId.identifier, AdSize.SmartBanner, AdPosition.Bottom);
 			AdRequest request = new AdRequest.Builder().Build();
 			this.bannerView.LoadAd(request);
-			this.bannerView.OnAdOpening += new EventHandler<EventArgs>(this.BannerView_OnAdOpening);
-			this.bannerView.OnAdClosed += new EventHandler<EventArgs>(this.BannerView_OnAdClosed);
+			this.bannerView.OnAdOpening += this.BannerView_OnAdOpening;
+			this.bannerView.OnAdClosed += this.BannerView_OnAdClosed;
 		}
 
 		protected override void BannerView_OnAdClosed(object sender, EventArgs e)

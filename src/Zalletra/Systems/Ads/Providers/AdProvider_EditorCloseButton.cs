@@ -17,12 +17,12 @@ namespace Zalletra.Systems.Ads.Providers
 		{
 			// A fresh delegate over the same method and target equals this one, so OnDisable can
 			// pass a new instance.
-			base.SubscribeToClick(new System.Action(this._editorAdProvider.OnClose));
+			base.SubscribeToClick(this._editorAdProvider.OnClose);
 		}
 
 		private void OnDisable()
 		{
-			base.UnsubscribeToClick(new System.Action(this._editorAdProvider.OnClose));
+			base.UnsubscribeToClick(this._editorAdProvider.OnClose);
 		}
 	}
 }

@@ -15,12 +15,12 @@ namespace Zalletra.Systems.Ads.Providers
 		{
 			// A fresh delegate over the same method and target equals this one, so OnDisable can
 			// pass a new instance.
-			base.SubscribeToClick(new System.Action(this._editorAdProvider.OnCompleteFail));
+			base.SubscribeToClick(this._editorAdProvider.OnCompleteFail);
 		}
 
 		private void OnDisable()
 		{
-			base.UnsubscribeToClick(new System.Action(this._editorAdProvider.OnCompleteFail));
+			base.UnsubscribeToClick(this._editorAdProvider.OnCompleteFail);
 		}
 	}
 }

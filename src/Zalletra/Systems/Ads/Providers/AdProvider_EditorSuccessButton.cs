@@ -16,12 +16,12 @@ namespace Zalletra.Systems.Ads.Providers
 		{
 			// A fresh delegate over the same method and target equals this one, so OnDisable can
 			// pass a new instance.
-			base.SubscribeToClick(new System.Action(this._editorAdProvider.OnCompleteSuccess));
+			base.SubscribeToClick(this._editorAdProvider.OnCompleteSuccess);
 		}
 
 		private void OnDisable()
 		{
-			base.UnsubscribeToClick(new System.Action(this._editorAdProvider.OnCompleteSuccess));
+			base.UnsubscribeToClick(this._editorAdProvider.OnCompleteSuccess);
 		}
 	}
 }
