@@ -115,8 +115,8 @@ public class Switcher : MonoBehaviour
         // stale one.
         AstarPath.active.Scan();
 
-        // Marks each excluded tile with 0 through AIPathFinder so the paths have to route around
-        // the treasure and bomb.
+        // Tags each excluded tile 0, which the seeker may cross. The loop at the end tags them 1
+        // before any search runs.
         foreach (var excludedPosition in excludedPositions)
         {
             Singleton<AIPathFinder>.Instance.SetNode(excludedPosition, 0);
@@ -182,9 +182,8 @@ public class Switcher : MonoBehaviour
         // With an empty piece list this reports success at once, because 0 equals Count.
         checkPathsAction(playerTiles, counter, true);
 
-        // This runs right after the first StartPath returns, not after the chain finishes. If the
-        // seeker answers in a later frame, the tiles are already set back to 1 by the time the
-        // later paths are searched.
+        // This runs right after the first StartPath returns. The seeker answers in a later frame,
+        // so every search in the chain sees the treasure and bomb tagged 1 and routes around them.
         foreach (var excludedPosition in excludedPositions)
         {
             Singleton<AIPathFinder>.Instance.SetNode(excludedPosition, 1);
