@@ -59,7 +59,7 @@ public class AIPathFinder : Singleton<AIPathFinder>
                 {
                     // Empty tiles and tiles with non-CPU pieces are both tagged 0. Only CPU pieces
                     // get tag 1.
-                    node.Tag = thisTile.Item.playerSide == PlayerTile.PlayerSideEnum.CPU ? (uint)1 : (uint)0;
+                    node.Tag = thisTile.Item.playerSide == PlayerTile.PlayerSideEnum.CPU ? 1u : 0u;
                 }
                 else
                 {
